@@ -155,6 +155,10 @@ public class Server : MonoBehaviour {
 				break;
 
 			case NetworkEventType.DisconnectEvent:
+				int index = connections.IndexOf(connectionID);
+				connections.RemoveAt(index);
+				IPs.RemoveAt(index);
+				ports.RemoveAt(index);
 				break;
 		}
 	}

@@ -58,16 +58,26 @@ namespace UnityEngine.Networking {
 			connectionId = channelId = receivedSize = error = 0;
 			for (hostId = 0; hostId < hosts.Count; hostId++) {
 				Host host = hosts[hostId];
-				while (host.socket.Available > 0) {
+				while (host.socket.Poll(0, SelectMode.SelectRead)) {
 					EndPoint from = new IPEndPoint(IPAddress.Any, 0);
 					receivedSize = host.socket.ReceiveFrom(buffer, bufferSize, SocketFlags.None, ref from);
 					connectionId = host.peers.IndexOf((IPEndPoint)from) + 1;
-					if (connectionId > 0) {
+					if (connectionId > 0 && receivedSize > 0) {
 						return NetworkEventType.DataEvent;
 					}
-					if (host.peers.Count < host.max) {
-						host.peers.Add((IPEndPoint)from);
-						connectionId = host.peers.Count;
+					if (connectionId > 0) {
+						// An empty datagram from a listed peer is its disconnect; its slot is freed.
+						host.peers[connectionId - 1] = null;
+						return NetworkEventType.DisconnectEvent;
+					}
+					int free = host.peers.IndexOf(null);
+					if (free < 0 && host.peers.Count < host.max) {
+						free = host.peers.Count;
+						host.peers.Add(null);
+					}
+					if (free >= 0) {
+						host.peers[free] = (IPEndPoint)from;
+						connectionId = free + 1;
 						receivedSize = 0;
 						return NetworkEventType.ConnectEvent;
 					}

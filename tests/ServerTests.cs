@@ -30,10 +30,11 @@ public class ServerTests {
 		typeof(Server).GetMethod("Start", flags).Invoke(server, null);
 		MethodInfo update = typeof(Server).GetMethod("Update", flags);
 		List<UdpClient> peers = new List<UdpClient>();
-		for (int n = 0; n < 3; n++) {
-			if (n == 2) {
-				// A second datagram from a listed peer must not list it again.
-				peers[0].Send(new byte[1], 1, "127.0.0.1", 49610);
+		for (int n = 0; n < 4; n++) {
+			if (n >= 2) {
+				// A second datagram (n == 2) from a listed peer must not list it again; an empty one
+				// (n == 3) disconnects it, so the last newcomer is not sent it.
+				peers[0].Send(new byte[3 - n], 3 - n, "127.0.0.1", 49610);
 				Thread.Sleep(100);
 				update.Invoke(server, null);
 			}
@@ -42,7 +43,7 @@ public class ServerTests {
 			peer.Send(new byte[1], 1, "127.0.0.1", 49610);
 			Thread.Sleep(100);
 			update.Invoke(server, null);
-			for (int i = 0; i < n; i++) {
+			for (int i = n / 3; i < n; i++) {
 				IPEndPoint from = null;
 				Buffer b = new Buffer(peer.Receive(ref from));
 				Assert.Equal("127.0.0.1", b.readString());
